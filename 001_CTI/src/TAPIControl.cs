@@ -85,6 +85,30 @@ namespace CTI
         }
 
         /// <summary>
+        /// Takes the address named lineId as the call address and hooks TAPI's call events for it.
+        /// </summary>
+        /// <param name="lineId">Address name of the line</param>
+        public void TAPIInit(string lineId)
+        {
+            m_enumStringAddress = new Dictionary<int, string>();
+            for (int i = 1; i <= m_enumAddress.Count; i++)
+            {
+                ITAddress address = (ITAddress)m_enumAddress[i];
+                m_enumStringAddress.Add(i, address.AddressName);
+                if (address.AddressName == lineId)
+                    m_callAddress = address;
+            }
+            if (m_callAddress == null)
+                throw new Exception(CTIRes.ExceptionNoTAPILine);
+
+            m_tapi.EventFilter = (int)(TAPI_EVENT.TE_CALLNOTIFICATION | TAPI_EVENT.TE_CALLSTATE | TAPI_EVENT.TE_DIGITEVENT
+                | TAPI_EVENT.TE_GENERATEEVENT | TAPI_EVENT.TE_PHONEEVENT | TAPI_EVENT.TE_GATHERDIGITS);
+            m_tapi.ITTAPIEventNotification_Event_Event += new ITTAPIEventNotification_EventEventHandler(m_tapi_Event);
+            // Media type 8 is audio; the program monitors and owns the calls on the line.
+            m_tapi.RegisterCallNotifications(m_callAddress, true, true, 8, 1);
+        }
+
+        /// <summary>
         /// Events are dropped while ServiceOn is false. An exception while handling one is logged
         /// and rethrown to the TAPI caller.
         /// </summary>
