@@ -650,7 +650,7 @@ namespace CTI
                 {
                     case TAPI3Lib.CALL_STATE.CS_INPROGRESS:
 
-                        m_call = new Call(number, Support.GetConfigValue("InternationalAreaCode"), CallDirectionEnum.OutBound);
+                        m_call = new Call(callInfo.get_CallInfoString(TAPI3Lib.CALLINFO_STRING.CIS_CALLEDIDNUMBER), Support.GetConfigValue("InternationalAreaCode"), CallDirectionEnum.OutBound);
                         m_call.CallState = CallStateEnum.InProgress;
                         status(m_call);
                         break;
