@@ -15,7 +15,7 @@ namespace CTI
         public AboutFrm(License license)
         {
             InitializeComponent();
-            lblProgram.Text = Application.ProductName + " " + Application.ProductVersion;
+            lblProgram.Text = typeof(AboutFrm).Assembly.GetName().Name + " " + typeof(AboutFrm).Assembly.GetName().Version;
             lblLicense.Text = string.Format("Customer: {0}\nUsers: {1}\nEdition: {2} ({3})\nLicence valid: {4}",
                 license.Customer, license.NumberOfUsers, license.Edition, license.Version, license.IsValid);
         }

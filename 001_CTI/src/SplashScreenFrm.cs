@@ -15,7 +15,7 @@ namespace CTI
         public SplashScreenFrm()
         {
             InitializeComponent();
-            lblProgram.Text = Application.ProductName;
+            lblProgram.Text = typeof(SplashScreenFrm).Assembly.GetName().Name;
         }
 
         protected override void Dispose(bool disposing)

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.Remoting.Channels;
+using System.Threading;
+using System.Windows.Forms;
+using TAPI3Lib;
+using Xunit;
+
+namespace CTI.Tests
+{
+    /// <summary>
+    /// The tray form, created and run as Program.Main does, on a UI thread of its own.
+    /// </summary>
+    public class TrayFormFixture : IDisposable
+    {
+        public CTIfrmTray Form;
+
+        public TrayFormFixture()
+        {
+            ManualResetEvent loaded = new ManualResetEvent(false);
+            Thread ui = new Thread(() =>
+            {
+                License.Instance.Version = ProgramVersionEnum.MDB;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo(Support.GetConfigValue("Culture"));
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(Support.GetConfigValue("Culture"));
+                Form = new CTIfrmTray();
+                Form.Visible = false;
+                Form.Load += (sender, e) => loaded.Set();
+                Application.Run(Form);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            Assert.True(loaded.WaitOne(TimeSpan.FromSeconds(30)));
+        }
+
+        public T Get<T>(string field)
+        {
+            return (T)Form.Invoke(new Func<object>(() =>
+                typeof(CTIfrmTray).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form)));
+        }
+
+        public string Text(string control)
+        {
+            return (string)Form.Invoke(new Func<object>(() => Get<Control>(control).Text));
+        }
+
+        public void Dispose()
+        {
+            Form.Invoke(new Action(() => typeof(CTIfrmTray).GetMethod("tsmExit_Click", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Form, new object[] { Form, EventArgs.Empty })));
+            ChannelServices.UnregisterChannel(ChannelServices.GetChannel("ipc"));
+        }
+    }
+
+    public class TrayFormTests : IClassFixture<TrayFormFixture>
+    {
+        private readonly TrayFormFixture tray;
+        private readonly ResourceManager res = new ResourceManager("CTI.CTIRes", typeof(CTIfrmTray).Assembly);
+
+        public TrayFormTests(TrayFormFixture fixture)
+        {
+            tray = fixture;
+        }
+
+        /// <summary>
+        /// Runs the CTIcom example in a process of its own, as another program would dial.
+        /// </summary>
+        public static string DialFromOtherProgram(string number)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono",
+                "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialExample.exe") + "\" \"" + number + "\"");
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (Process p = Process.Start(start))
+            {
+                string output = p.StandardOutput.ReadToEnd().Trim();
+                p.WaitForExit();
+                return output;
+            }
+        }
+
+        [Fact]
+        public void Menu_ShowsResourceTexts_AndWithoutLicenceServiceAndDiallingAreOff()
+        {
+            ToolStripItem[] items = (ToolStripItem[])tray.Form.Invoke(new Func<object>(() => new ToolStripItem[] {
+                tray.Get<ToolStripItem>("tsmStartStop"), tray.Get<ToolStripItem>("tsmAbout"), tray.Get<ToolStripItem>("tsmShowHide"),
+                tray.Get<ToolStripItem>("tsmHelp"), tray.Get<ToolStripItem>("tsmExit"), tray.Get<ToolStripItem>("tsTxtPhoneNumber") }));
+            Assert.Equal(new[] { "Stop", "About", "Reset TAPI", "Help", "Exit" }, Array.ConvertAll(items, i => i.Text).Take(5));
+            Assert.False(items[0].Enabled);
+            Assert.False(items[5].Enabled);
+            Assert.True(items[1].Enabled);
+            Assert.False(tray.Get<TAPIControl>("tapic").ServiceOn);
+        }
+
+        [Fact]
+        public void Ring_FillsPopupWithNumberCallTypeAndUnknownName()
+        {
+            TAPIControl tapic = tray.Get<TAPIControl>("tapic");
+            tapic.ServiceOn = true;
+            try
+            {
+                TAPIClass.Execute("ring 603123456 internal");
+                Assert.True(TestSupport.WaitFor(() => tray.Form.Visible && tray.Text("lblCallerNumber") == "603123456"));
+                Assert.Equal(res.GetString("UnknowName"), tray.Text("lblCallerName"));
+                Assert.StartsWith(res.GetString("Internal") + " / InBound", tray.Text("lblCallType"));
+
+                TAPIClass.Execute("hangup");
+                Assert.True(TestSupport.WaitFor(() => !tray.Form.Visible));
+            }
+            finally
+            {
+                tapic.ServiceOn = false;
+            }
+        }
+
+        [Fact]
+        public void DialOverIpc_PrefixesSwitchboardOnlyForExternalNumbers()
+        {
+            TAPIControl tapic = tray.Get<TAPIControl>("tapic");
+            List<string> dialled = new List<string>();
+            TAPIProgressEvent record = (info, sender) => { lock (dialled) dialled.Add(info.get_CallInfoString(CALLINFO_STRING.CIS_CALLEDIDNUMBER)); };
+            string popupInfo = null;
+            TAPICallEvent popup = (call, sender) => popupInfo = tray.Text("lblInfo");
+            tapic.onInProgress += record;
+            tapic.onCallPreCreate += popup;
+            tapic.ServiceOn = true;
+            try
+            {
+                Assert.Equal("True", DialFromOtherProgram("+420 603/123 456"));
+                Assert.True(TestSupport.WaitFor(() => { lock (dialled) return dialled.Contains("0603123456"); }));
+                Assert.Equal(res.GetString("NotifyPickUpPhone"), popupInfo);
+                TAPIClass.Execute("hangup");
+
+                Assert.Equal("True", DialFromOtherProgram("201"));
+                Assert.True(TestSupport.WaitFor(() => { lock (dialled) return dialled.Contains("201"); }));
+                TAPIClass.Execute("hangup");
+            }
+            finally
+            {
+                tapic.onInProgress -= record;
+                tapic.onCallPreCreate -= popup;
+                tapic.ServiceOn = false;
+            }
+        }
+    }
+
+    public class DialComTests
+    {
+        [Fact]
+        public void Dial_ReturnsFalse_WhenNoTrayProgramListens()
+        {
+            Assert.Equal("False", TrayFormTests.DialFromOtherProgram("603123456"));
+        }
+    }
+}
