@@ -60,6 +60,16 @@ namespace CTI.Tests
         }
 
         [Fact]
+        public void HeartBeat_ReportsLineOutOfService()
+        {
+            ADDRESS_STATE? state = null;
+            tapic.onHeartBeatTick += (lineState, sender) => state = lineState;
+            TAPIClass.Execute("offline");
+            Assert.True(TestSupport.WaitFor(() => state != null));
+            Assert.Equal(ADDRESS_STATE.AS_OUTOFSERVICE, state);
+        }
+
+        [Fact]
         public void ServiceOff_DropsEvents()
         {
             tapic.ServiceOn = false;

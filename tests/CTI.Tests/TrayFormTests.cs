@@ -121,6 +121,25 @@ namespace CTI.Tests
         }
 
         [Fact]
+        public void HandsetDial_ShowsCalledNumberInPopup()
+        {
+            TAPIControl tapic = tray.Get<TAPIControl>("tapic");
+            tapic.ServiceOn = true;
+            try
+            {
+                TAPIClass.Execute("dial 777");
+                Assert.True(TestSupport.WaitFor(() => tray.Form.Visible && tray.Text("lblCallerNumber") == "777"));
+                Assert.EndsWith("OutBound (InProgress)", tray.Text("lblCallType"));
+                TAPIClass.Execute("hangup");
+                Assert.True(TestSupport.WaitFor(() => !tray.Form.Visible));
+            }
+            finally
+            {
+                tapic.ServiceOn = false;
+            }
+        }
+
+        [Fact]
         public void DialOverIpc_PrefixesSwitchboardOnlyForExternalNumbers()
         {
             TAPIControl tapic = tray.Get<TAPIControl>("tapic");
