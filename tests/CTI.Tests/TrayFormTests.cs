@@ -140,6 +140,37 @@ namespace CTI.Tests
         }
 
         [Fact]
+        public void MenuNumberBoxEnter_DialsAndHangUpButtonHidesPopup()
+        {
+            TAPIControl tapic = tray.Get<TAPIControl>("tapic");
+            string dialled = null;
+            TAPICallEvent record = (call, sender) => dialled = call.CallCaller.PhoneNumber.RAW;
+            tapic.onCallPreCreate += record;
+            try
+            {
+                tray.Form.Invoke(new Action(() =>
+                {
+                    tray.Get<ToolStripTextBox>("tsTxtPhoneNumber").Text = "603 123 456";
+                    Invoke("tsTxtPhoneNumber_KeyUp", new KeyEventArgs(Keys.Return));
+                }));
+                Assert.Equal("603123456", dialled);
+                Assert.True(tray.Form.Visible);
+
+                tray.Form.Invoke(new Action(() => Invoke("btnHide_Click", EventArgs.Empty)));
+                Assert.False(tray.Form.Visible);
+            }
+            finally
+            {
+                tapic.onCallPreCreate -= record;
+            }
+        }
+
+        private void Invoke(string handler, EventArgs e)
+        {
+            typeof(CTIfrmTray).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tray.Form, new object[] { tray.Form, e });
+        }
+
+        [Fact]
         public void DialOverIpc_PrefixesSwitchboardOnlyForExternalNumbers()
         {
             TAPIControl tapic = tray.Get<TAPIControl>("tapic");
