@@ -10,7 +10,6 @@ CREATE TABLE Contacts (
     -- In +international form, e.g. +420603123456.
     PhoneNumber TEXT NOT NULL
 );
-CREATE INDEX ContactsPhoneNumber ON Contacts (PhoneNumber);
 
 -- Saved queries, as Access keeps them.
 CREATE TABLE MSysQueries (
