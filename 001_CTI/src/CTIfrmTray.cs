@@ -800,6 +800,7 @@ namespace CTI
         private void tsmExit_Click(object sender, System.EventArgs e)
         {
             tapic.Dispose();
+            CTInotifyIcon.Dispose();
             Application.Exit();
         }
 

@@ -23,6 +23,9 @@ namespace CTI.Tests
 
         public TrayFormFixture()
         {
+            // Help and Reset TAPI start the browser and tcmsetup stand-ins from PATH.
+            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+                "../../../../../stubs/bin")) + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             ManualResetEvent loaded = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
             {
@@ -163,6 +166,48 @@ namespace CTI.Tests
             {
                 tapic.onCallPreCreate -= record;
             }
+        }
+
+        /// <summary>
+        /// Clicks a menu item on the form's thread; a modal error box makes this fail after a
+        /// timeout instead of hanging the test.
+        /// </summary>
+        private Exception Click(string handler)
+        {
+            Exception error = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            tray.Form.BeginInvoke(new Action(() =>
+            {
+                try { Invoke(handler, EventArgs.Empty); }
+                catch (Exception ex) { error = ex; }
+                done.Set();
+            }));
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(20)), handler + " did not return");
+            return error;
+        }
+
+        [Fact]
+        public void ResetTapiItem_RunsTcmsetup_AndLineStillRings()
+        {
+            Assert.Null(Click("tsmShowHide_Click"));
+            TAPIControl tapic = tray.Get<TAPIControl>("tapic");
+            try
+            {
+                TAPIClass.Execute("ring 603123456");
+                Assert.True(TestSupport.WaitFor(() => tray.Form.Visible && tray.Text("lblCallerNumber") == "603123456"));
+                TAPIClass.Execute("hangup");
+                Assert.True(TestSupport.WaitFor(() => !tray.Form.Visible));
+            }
+            finally
+            {
+                tapic.ServiceOn = false;
+            }
+        }
+
+        [Fact]
+        public void HelpItem_RunsBrowser()
+        {
+            Assert.Null(Click("tsmHelp_Click"));
         }
 
         private void Invoke(string handler, EventArgs e)
