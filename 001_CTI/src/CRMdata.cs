@@ -96,8 +96,6 @@ namespace CTI
                     if (!string.IsNullOrEmpty(row["Country"].ToString()))
                         countryName = row["Country"].ToString();
 
-                    // The CRM path passes the prefix as the second argument, while the MDB path
-                    // below passes the raw number twice.
                     Caller caller = new Caller(phoneNumber.RAW, phoneNumber.InternationalPrefix, lastName, street, city, countryName, zipCode);
                     caller.Id = idContact;
                     callers.Add(caller);
@@ -170,7 +168,7 @@ namespace CTI
                     if (!string.IsNullOrEmpty(row["Country"].ToString()))
                         countryName = row["Country"].ToString();
 
-                    Caller caller = new Caller(phoneNumber.RAW, phoneNumber.RAW, lastName, street, city, countryName, zipCode);
+                    Caller caller = new Caller(phoneNumber.RAW, phoneNumber.InternationalPrefix, lastName, street, city, countryName, zipCode);
                     caller.Id = idContact;
                     callers.Add(caller);
                 }

@@ -10,7 +10,7 @@ namespace CTI.Tests
     /// </summary>
     public class CallLookupTests : IDisposable
     {
-        private readonly string mdbFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ctidb.mdb");
+        internal static readonly string mdbFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ctidb.mdb");
 
         public CallLookupTests()
         {
@@ -22,7 +22,7 @@ namespace CTI.Tests
             File.Delete(mdbFile);
         }
 
-        private void AddContact(string name, string phoneNumber)
+        internal static void AddContact(string name, string phoneNumber)
         {
             using (SqliteConnection conn = new SqliteConnection("Data Source=" + mdbFile))
             using (SqliteCommand cmd = new SqliteCommand("INSERT INTO Contacts (UniqueId, Name, City, PhoneNumber) VALUES (@id, @name, 'Praha', @phone)", conn))

@@ -143,12 +143,15 @@ namespace CTI.Tests
         }
 
         [Fact]
-        public void MenuNumberBoxEnter_DialsAndHangUpButtonHidesPopup()
+        public void MenuNumberBoxEnter_DialsKeepsContactNameInProgressAndHangUpButtonHidesPopup()
         {
+            Support.GetMdbFile(true);
+            CallLookupTests.AddContact("Jan Novak", "+420603123456");
             TAPIControl tapic = tray.Get<TAPIControl>("tapic");
             string dialled = null;
             TAPICallEvent record = (call, sender) => dialled = call.CallCaller.PhoneNumber.RAW;
             tapic.onCallPreCreate += record;
+            tapic.ServiceOn = true;
             try
             {
                 tray.Form.Invoke(new Action(() =>
@@ -158,13 +161,18 @@ namespace CTI.Tests
                 }));
                 Assert.Equal("603123456", dialled);
                 Assert.True(tray.Form.Visible);
+                Assert.True(TestSupport.WaitFor(() => tray.Text("lblCallType").EndsWith("(InProgress)")));
+                Assert.Equal("Jan Novak", tray.Text("lblCallerName"));
 
+                tapic.ServiceOn = false;
                 tray.Form.Invoke(new Action(() => Invoke("btnHide_Click", EventArgs.Empty)));
                 Assert.False(tray.Form.Visible);
             }
             finally
             {
                 tapic.onCallPreCreate -= record;
+                tapic.ServiceOn = false;
+                File.Delete(CallLookupTests.mdbFile);
             }
         }
 
