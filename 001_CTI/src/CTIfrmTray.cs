@@ -501,6 +501,13 @@ namespace CTI
         /// <param name="sender"></param>
         void tapic_onHeartBeatTick(TAPI3Lib.ADDRESS_STATE state, object sender)
         {
+            if (this.InvokeRequired)
+            {
+                TAPIHeartBeatEvent me = new TAPIHeartBeatEvent(tapic_onHeartBeatTick);
+                this.Invoke(me, new object[] { state, sender });
+                return;
+            }
+
             switch (state)
             {
                 case TAPI3Lib.ADDRESS_STATE.AS_INSERVICE:

@@ -284,7 +284,9 @@ namespace CTI
             if (m_tapi != null)
             {
                 // Shutdown runs only once; later Dispose calls see null and do nothing. The
-                // heartbeat timer is not disposed here.
+                // heartbeat timer stops with it.
+                if (m_heartBeat != null)
+                    m_heartBeat.Dispose();
                 m_tapi.Shutdown();
                 m_tapi = null;
             }

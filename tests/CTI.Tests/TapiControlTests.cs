@@ -70,6 +70,16 @@ namespace CTI.Tests
         }
 
         [Fact]
+        public void Dispose_StopsHeartBeatBeforeItsFirstTick()
+        {
+            int ticks = 0;
+            tapic.onHeartBeatTick += (lineState, sender) => System.Threading.Interlocked.Increment(ref ticks);
+            tapic.Dispose();
+            System.Threading.Thread.Sleep(1500);
+            Assert.Equal(0, ticks);
+        }
+
+        [Fact]
         public void ServiceOff_DropsEvents()
         {
             tapic.ServiceOn = false;
