@@ -807,7 +807,10 @@ namespace CTI
         private void tsmExit_Click(object sender, System.EventArgs e)
         {
             tapic.Dispose();
+            // The tray icon and the menu's text box are disposed here, not left to finalizers that
+            // run after the display connection has closed.
             CTInotifyIcon.Dispose();
+            tsTxtPhoneNumber.Dispose();
             Application.Exit();
         }
 
