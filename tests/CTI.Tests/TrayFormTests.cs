@@ -114,8 +114,8 @@ namespace CTI.Tests
                 Assert.Equal(res.GetString("UnknowName"), tray.Text("lblCallerName"));
                 Assert.StartsWith(res.GetString("Internal") + " / InBound", tray.Text("lblCallType"));
 
-                TAPIClass.Execute("hangup");
-                Assert.True(TestSupport.WaitFor(() => !tray.Form.Visible));
+                HangUp();
+                Assert.False(tray.Form.Visible);
             }
             finally
             {
@@ -133,8 +133,8 @@ namespace CTI.Tests
                 TAPIClass.Execute("dial 777");
                 Assert.True(TestSupport.WaitFor(() => tray.Form.Visible && tray.Text("lblCallerNumber") == "777"));
                 Assert.EndsWith("OutBound (InProgress)", tray.Text("lblCallType"));
-                TAPIClass.Execute("hangup");
-                Assert.True(TestSupport.WaitFor(() => !tray.Form.Visible));
+                HangUp();
+                Assert.False(tray.Form.Visible);
             }
             finally
             {
@@ -203,8 +203,8 @@ namespace CTI.Tests
             {
                 TAPIClass.Execute("ring 603123456");
                 Assert.True(TestSupport.WaitFor(() => tray.Form.Visible && tray.Text("lblCallerNumber") == "603123456"));
-                TAPIClass.Execute("hangup");
-                Assert.True(TestSupport.WaitFor(() => !tray.Form.Visible));
+                HangUp();
+                Assert.False(tray.Form.Visible);
             }
             finally
             {
@@ -216,6 +216,21 @@ namespace CTI.Tests
         public void HelpItem_RunsBrowser()
         {
             Assert.Null(Click("tsmHelp_Click"));
+        }
+
+        /// <summary>
+        /// Hangs up on the far side and waits until the form has handled the disconnect to its end,
+        /// so that its DoEvents calls cannot run the next test's clicks in the middle.
+        /// </summary>
+        private void HangUp()
+        {
+            ManualResetEvent handled = new ManualResetEvent(false);
+            TAPIEvent done = (info, sender) => handled.Set();
+            TAPIControl tapic = tray.Get<TAPIControl>("tapic");
+            tapic.onDisconnected += done;
+            TAPIClass.Execute("hangup");
+            Assert.True(handled.WaitOne(TimeSpan.FromSeconds(10)));
+            tapic.onDisconnected -= done;
         }
 
         private void Invoke(string handler, EventArgs e)
@@ -239,11 +254,11 @@ namespace CTI.Tests
                 Assert.Equal("True", DialFromOtherProgram("+420 603/123 456"));
                 Assert.True(TestSupport.WaitFor(() => { lock (dialled) return dialled.Contains("0603123456"); }));
                 Assert.Equal(res.GetString("NotifyPickUpPhone"), popupInfo);
-                TAPIClass.Execute("hangup");
+                HangUp();
 
                 Assert.Equal("True", DialFromOtherProgram("201"));
                 Assert.True(TestSupport.WaitFor(() => { lock (dialled) return dialled.Contains("201"); }));
-                TAPIClass.Execute("hangup");
+                HangUp();
             }
             finally
             {
