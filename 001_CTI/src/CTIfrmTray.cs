@@ -885,8 +885,7 @@ namespace CTI
                 ShowErrorMessage(ex, "Reser TAPI");
             }
             
-            ChangeTrayIcon(IconState.Normal);
-            tapic.ServiceOn = true;
+            ChangeStatusIcon();
             CTInotifyIcon.Visible = false;
             CTInotifyIcon.Visible = true;
 

@@ -195,12 +195,14 @@ namespace CTI.Tests
         }
 
         [Fact]
-        public void ResetTapiItem_RunsTcmsetup_AndLineStillRings()
+        public void ResetTapiItem_RunsTcmsetup_KeepsServiceOffWithoutLicence_AndLineStillRings()
         {
             Assert.Null(Click("tsmShowHide_Click"));
             TAPIControl tapic = tray.Get<TAPIControl>("tapic");
             try
             {
+                Assert.False(tapic.ServiceOn);
+                tapic.ServiceOn = true;
                 TAPIClass.Execute("ring 603123456");
                 Assert.True(TestSupport.WaitFor(() => tray.Form.Visible && tray.Text("lblCallerNumber") == "603123456"));
                 HangUp();
