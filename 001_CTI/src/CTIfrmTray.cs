@@ -1047,7 +1047,10 @@ namespace CTI
         /// <param name="state">Stav ikony</param>
         private void ChangeTrayIcon(IconState state)
         {
+            System.Drawing.Icon oldIcon = this.CTInotifyIcon.Icon;
             this.CTInotifyIcon.Icon = new System.Drawing.Icon(Support.GetIconPath(state));
+            if (oldIcon != null)
+                oldIcon.Dispose();
             Application.DoEvents();
         }
 
