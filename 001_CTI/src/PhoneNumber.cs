@@ -72,9 +72,7 @@ namespace CTI
                 m_phoneNumberIntPlus = InternationalPrefix.Replace("00", "+") + RAWNumber;
                 m_phoneNumberInt = InternationalPrefix + RAWNumber;
             }
-            // This assigns the property to its own backing field, so the switchboard prefix stays
-            // empty, and InternationalPrefix is never stored by this overload.
-            m_switchBoardPrefix = SwitchBoardPrefix;
+            m_internationalPrefix = InternationalPrefix;
         }
 
         public PhoneNumber(string RAWNumber, string InternationalPrefix, string SwitchBoardPrefix)
