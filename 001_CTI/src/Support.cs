@@ -51,10 +51,8 @@ namespace CTI
                 CTIfrmTray.Log.Error("CTI error: appConfig, key " + connKey, exc);
 
             }
-            // If the lookup failed or the key is absent, cs is still null here and this line
-            // throws NullReferenceException, so the logged error is followed by an exception to
-            // the caller.
-            return cs.ConnectionString;
+            // If the lookup failed or the key is absent, cs is still null here and so is the result.
+            return cs == null ? null : cs.ConnectionString;
         }
 
         /// <summary>
