@@ -196,6 +196,7 @@ namespace CTI
                 p.Start();
                 // Blocks the caller until tcmsetup exits.
                 p.WaitForExit();
+                p.Dispose();
             }
             catch (Exception exc)
             {
