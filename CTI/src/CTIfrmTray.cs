@@ -34,7 +34,7 @@ namespace CTI
 		private System.Windows.Forms.ContextMenuStrip CTIcontextMenuStrip;
 		private System.Windows.Forms.ToolStripMenuItem tsmExit;
 		private System.Windows.Forms.ToolStripMenuItem tsmAbout;
-		private System.Windows.Forms.ToolStripMenuItem tsmShowHide;
+		private System.Windows.Forms.ToolStripMenuItem tsmResetTapi;
 		private System.Windows.Forms.Panel panel1;
 		private System.Windows.Forms.Label lblCallerNumber;
 		private System.Windows.Forms.Label lblCallerTitle;
@@ -81,7 +81,7 @@ namespace CTI
             this.tsTxtPhoneNumber = new System.Windows.Forms.ToolStripTextBox();
             this.tsmStartStop = new System.Windows.Forms.ToolStripMenuItem();
             this.tsmAbout = new System.Windows.Forms.ToolStripMenuItem();
-            this.tsmShowHide = new System.Windows.Forms.ToolStripMenuItem();
+            this.tsmResetTapi = new System.Windows.Forms.ToolStripMenuItem();
             this.tsmHelp = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.tsmExit = new System.Windows.Forms.ToolStripMenuItem();
@@ -118,7 +118,7 @@ namespace CTI
             this.tsTxtPhoneNumber,
             this.tsmStartStop,
             this.tsmAbout,
-            this.tsmShowHide,
+            this.tsmResetTapi,
             this.tsmHelp,
             this.toolStripSeparator1,
             this.tsmExit});
@@ -160,15 +160,15 @@ namespace CTI
             this.tsmAbout.ShortcutKeyDisplayString = null;
             this.tsmAbout.Click += new System.EventHandler(this.tsmAbout_Click);
             // 
-            // tsmShowHide
+            // tsmResetTapi
             // 
-            this.tsmShowHide.AccessibleDescription = null;
-            this.tsmShowHide.AccessibleName = null;
-            resources.ApplyResources(this.tsmShowHide, "tsmShowHide");
-            this.tsmShowHide.BackgroundImage = null;
-            this.tsmShowHide.Name = "tsmShowHide";
-            this.tsmShowHide.ShortcutKeyDisplayString = null;
-            this.tsmShowHide.Click += new System.EventHandler(this.tsmShowHide_Click);
+            this.tsmResetTapi.AccessibleDescription = null;
+            this.tsmResetTapi.AccessibleName = null;
+            resources.ApplyResources(this.tsmResetTapi, "tsmResetTapi");
+            this.tsmResetTapi.BackgroundImage = null;
+            this.tsmResetTapi.Name = "tsmResetTapi";
+            this.tsmResetTapi.ShortcutKeyDisplayString = null;
+            this.tsmResetTapi.Click += new System.EventHandler(this.tsmResetTapi_Click);
             // 
             // tsmHelp
             // 
@@ -303,7 +303,7 @@ namespace CTI
             this.btnDetailContact.ForeColor = System.Drawing.Color.Black;
             this.btnDetailContact.Name = "btnDetailContact";
             this.btnDetailContact.UseVisualStyleBackColor = false;
-            this.btnDetailContact.Click += new System.EventHandler(this.button1_Click);
+            this.btnDetailContact.Click += new System.EventHandler(this.btnDetailContact_Click);
             // 
             // btnNewActivity
             // 
@@ -355,7 +355,7 @@ namespace CTI
             this.ShowInTaskbar = false;
             this.TopMost = true;
             this.Shown += new System.EventHandler(this.CTIfrmTray_Shown);
-            this.Load += new System.EventHandler(this.Form2_Load);
+            this.Load += new System.EventHandler(this.CTIfrmTray_Load);
             this.CTIcontextMenuStrip.ResumeLayout(false);
             this.CTIcontextMenuStrip.PerformLayout();
             this.panel1.ResumeLayout(false);
@@ -421,7 +421,7 @@ namespace CTI
             DialPhone(val);
         }
 
-        private void Form2_Load(object sender, System.EventArgs e)
+        private void CTIfrmTray_Load(object sender, System.EventArgs e)
         {
             #region Nastavení notifikační ikony
 
@@ -856,7 +856,7 @@ namespace CTI
         /// <summary>
         /// Metoda starající se o znovu zabrání zvedané linky
         /// </summary>
-        private void tsmShowHide_Click(object sender, System.EventArgs e)
+        private void tsmResetTapi_Click(object sender, System.EventArgs e)
         {
             ResetTapi();
 
@@ -945,7 +945,7 @@ namespace CTI
         /// <summary>
         /// Metoda pro BUTTON - Detail volajícího
         /// </summary>
-        private void button1_Click(object sender, System.EventArgs e)
+        private void btnDetailContact_Click(object sender, System.EventArgs e)
         {
             System.Diagnostics.Process.Start("iexplore.exe", Support.GetCRMOpenPersonDetailUrl(this.m_call.CallCaller.Id.ToString()));
         }

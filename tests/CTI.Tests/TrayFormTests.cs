@@ -93,7 +93,7 @@ namespace CTI.Tests
         public void Menu_ShowsResourceTexts_AndWithoutLicenceServiceAndDiallingAreOff()
         {
             ToolStripItem[] items = (ToolStripItem[])tray.Form.Invoke(new Func<object>(() => new ToolStripItem[] {
-                tray.Get<ToolStripItem>("tsmStartStop"), tray.Get<ToolStripItem>("tsmAbout"), tray.Get<ToolStripItem>("tsmShowHide"),
+                tray.Get<ToolStripItem>("tsmStartStop"), tray.Get<ToolStripItem>("tsmAbout"), tray.Get<ToolStripItem>("tsmResetTapi"),
                 tray.Get<ToolStripItem>("tsmHelp"), tray.Get<ToolStripItem>("tsmExit"), tray.Get<ToolStripItem>("tsTxtPhoneNumber") }));
             Assert.Equal(new[] { "Stop", "About", "Reset TAPI", "Help", "Exit" }, Array.ConvertAll(items, i => i.Text).Take(5));
             Assert.False(items[0].Enabled);
@@ -197,7 +197,7 @@ namespace CTI.Tests
         [Fact]
         public void ResetTapiItem_RunsTcmsetup_KeepsServiceOffWithoutLicence_AndLineStillRings()
         {
-            Assert.Null(Click("tsmShowHide_Click"));
+            Assert.Null(Click("tsmResetTapi_Click"));
             TAPIControl tapic = tray.Get<TAPIControl>("tapic");
             try
             {
