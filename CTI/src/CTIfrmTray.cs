@@ -376,7 +376,7 @@ namespace CTI
             m_cultureInfo = System.Threading.Thread.CurrentThread.CurrentCulture;
 
             //nastavení zvonění linky přes IPC
-            CTIrmt.RemoteClass.onDialNumber += new DialPhoneEvent(m_remoteClass_onDialNumber);
+            CTIrmt.RemoteClass.onDialNumber += new DialPhoneEvent(RemoteClass_onDialNumber);
 
             //konfigurace logování
             ILoggerRepository repository = log4net.LogManager.GetRepository(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Assembly);
@@ -407,18 +407,16 @@ namespace CTI
         /// <summary>
         /// Metoda voláná při vybírání čísla na IPC
         /// </summary>
-        private void m_remoteClass_onDialNumber(string phoneNumber, object sender)
+        private void RemoteClass_onDialNumber(string phoneNumber, object sender)
         {
             if (this.InvokeRequired)
             {
-                DialPhoneEvent me = new DialPhoneEvent(m_remoteClass_onDialNumber);
+                DialPhoneEvent me = new DialPhoneEvent(RemoteClass_onDialNumber);
                 this.Invoke(me, new object[] { phoneNumber, sender });
                 return;
             }
 
-            string val = phoneNumber.Clone().ToString();
-
-            DialPhone(val);
+            DialPhone(phoneNumber);
         }
 
         private void CTIfrmTray_Load(object sender, System.EventArgs e)
