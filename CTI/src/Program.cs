@@ -23,15 +23,15 @@ namespace CTI
             Mutex mutex = null;
             try
             {
-                bool createdNew = true;
-                bool Error = false;
+                bool initiallyOwned = true;
+                bool createdNew = false;
                 // The first argument asks for initial ownership; the out parameter reports whether
                 // this call created the named mutex, so only the first copy gets past the check
                 // below.
-                mutex = new Mutex(createdNew, "CTI Mutex", out Error);
+                mutex = new Mutex(initiallyOwned, "CTI Mutex", out createdNew);
                 // Verify that singleton application isn't running
                 DialogResult rc;
-                if (createdNew && Error)
+                if (initiallyOwned && createdNew)
                 { }
                 else
                 {
