@@ -103,19 +103,19 @@ namespace CTI
 
         static public string GetCRMOpenPersonDetailUrl(string userId)
         {
-            string url = ReplaceLastSlash(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + ReplaceFirstSlash(CTI.Support.GetConfigValue(SETTING_CRM_OPEN_PERSON_DETAIL_URL));
+            string url = TrimTrailingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + TrimLeadingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_OPEN_PERSON_DETAIL_URL));
             return string.Format(url, userId);
         }
 
         static public string GetCRMNewPersonUrl(string phoneNumber)
         {
-            string url = ReplaceLastSlash(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + ReplaceFirstSlash(CTI.Support.GetConfigValue(SETTING_CRM_NEW_PERSON_URL));
+            string url = TrimTrailingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + TrimLeadingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_NEW_PERSON_URL));
             return string.Format(url, phoneNumber);
         }
 
         static public string GetCRMOpenFirmDetailUrl(string userId)
         {
-            string url = ReplaceLastSlash(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + ReplaceFirstSlash(CTI.Support.GetConfigValue(SETTING_CRM_OPEN_FIRM_DETAIL_URL));
+            string url = TrimTrailingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + TrimLeadingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_OPEN_FIRM_DETAIL_URL));
             return string.Format(url, userId);
         }
 
@@ -125,34 +125,34 @@ namespace CTI
         /// </summary>
         static public string GetCRMNewFirmUrl()
         {
-             string url = ReplaceLastSlash(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + ReplaceFirstSlash(CTI.Support.GetConfigValue(SETTING_CRM_NEW_FIRM_URL));
+             string url = TrimTrailingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + TrimLeadingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_NEW_FIRM_URL));
              return url;
         }
 
         static public string GetCRMNewActivityUrl(string activityType)
         {
-            string url = ReplaceLastSlash(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + ReplaceFirstSlash(CTI.Support.GetConfigValue(SETTING_CRM_NEW_ACTIVITY_URL));
+            string url = TrimTrailingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + TrimLeadingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_NEW_ACTIVITY_URL));
             return string.Format(url, activityType);
         }
 
         static public string GetCRMNewActivityUrlWithContact(string userId, string activityType)
         {
-            string url = ReplaceLastSlash(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + ReplaceFirstSlash(CTI.Support.GetConfigValue(SETTING_CRM_NEW_ACTIVITY_URL_CONTACT));
+            string url = TrimTrailingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_SERVER)) + "/" + TrimLeadingSlashes(CTI.Support.GetConfigValue(SETTING_CRM_NEW_ACTIVITY_URL_CONTACT));
             // Placeholder {0} takes the contact id and {1} the activity type.
             return string.Format(url, userId, activityType);
         }
 
         /// <summary>
-        /// Trims every trailing slash, not just the last one; a null setting throws here.
+        /// A null setting throws here.
         /// </summary>
-        static private string ReplaceLastSlash(string value)
+        static private string TrimTrailingSlashes(string value)
         {
-            return value.TrimEnd(char.Parse("/"));
+            return value.TrimEnd('/');
         }
 
-        static private string ReplaceFirstSlash(string value)
+        static private string TrimLeadingSlashes(string value)
         {
-            return value.TrimStart(char.Parse("/"));
+            return value.TrimStart('/');
         }
 
         /// <summary>
